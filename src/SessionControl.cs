@@ -1,0 +1,751 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using System.Windows.Forms.DataVisualization.Charting;
+
+namespace FlowmeterLogger
+{
+    public partial class SessionControl : UserControl
+    {
+        public bool TEST_CODE = false;
+        /// <summary>
+        /// One CSV row is the session name, the start date and the timestamp, then a Temp/Flow pair
+        /// for each of the eight sensors, 19 columns in all.
+        /// </summary>
+        public string[] csvHeader = { "MACID / Session Name", "StartDate", "TimeStamp", "Temp1", "Flow1", "Temp2", "Flow2", "Temp3", "Flow3", "Temp4", "Flow4", "Temp5", "Flow5", "Temp6", "Flow6", "Temp7", "Flow7", "Temp8", "Flow8" };
+        private frmSessNameEntry sessNameEntry = new frmSessNameEntry();
+        private frmPopupAlm popAlm = new frmPopupAlm();
+
+        public string name = null;
+        public string mac = null;
+        public string ip = null;
+        public string filename = null;
+
+        public int devIdx = 0;
+        public int tabIdx = 0;
+
+        //What sessions this tab belongs to from main UI.
+        public string sessIdx = null;
+
+        public bool dev_update = false;
+        public bool history_collected = false;
+        public bool new_dataPoint = false;
+
+        public bool is_initalized = false;
+
+        public long curPoint = 0;
+
+
+        public int collection_freq = 1000;
+
+        public float [] Flow = new float[8];
+        public float [] Temp = new float[8];
+
+        public double numChartPts = 0;
+        //Contains ~3 days worth of data-points (at one point per second collection rate)
+
+          public float[] Flow0 = new float[259200];
+          public float[] Temp0 = new float[259200];
+
+          public float[] Flow1 = new float[259200];
+          public float[] Temp1 = new float[259200];
+
+          public float[] Flow2 = new float[259200];
+          public float[] Temp2 = new float[259200];
+
+          public float[] Flow3 = new float[259200];
+          public float[] Temp3 = new float[259200];
+
+          public float[] Flow4 = new float[259200];
+          public float[] Temp4 = new float[259200];
+
+          public float[] Flow5 = new float[259200];
+          public float[] Temp5 = new float[259200];
+
+          public float[] Flow6 = new float[259200];
+          public float[] Temp6 = new float[259200];
+
+          public float[] Flow7 = new float[259200];
+          public float[] Temp7 = new float[259200];
+
+          /// <summary>
+          /// Timestamps share their index with the Flow/Temp arrays, so writing a sample means
+          /// writing the same slot in all of them.
+          /// </summary>
+          public DateTime[] Stamp = new DateTime[259200];
+
+        //Flag to determine whether arrays with min:hour:second range are being logged to file.
+        public bool hisArrsFull = false;
+
+        //Number of pts collected when log is created.
+        //Use This Number To determine number of points in log.
+        public long ptsCollecedDurHisLog = 0;
+
+        public bool[] flow_high_enabled = new bool[8];
+        public bool[] flow_low_enabled = new bool[8];
+        public bool[] temp_high_enabled = new bool[8];
+        public bool[] temp_low_enabled = new bool[8];
+
+        public bool[] flow_high_set = new bool[8];
+        public bool[] flow_low_set = new bool[8];
+        public bool[] temp_high_set = new bool[8];
+        public bool[] temp_low_set = new bool[8];
+
+        //Keep track of last notified alarm state.
+        public bool[] last_flow_high_set = new bool[8];
+        /// <summary>
+        /// These hold the alarm state last reported. Comparing them with the *_set arrays shows
+        /// which alarms changed, so a notice is raised once per change rather than on every sample.
+        /// </summary>
+        public bool[] last_flow_low_set = new bool[8];
+        public bool[] last_temp_high_set = new bool[8];
+        public bool[] last_temp_low_set = new bool[8];
+
+        public float[] almHighFlow = new float[8];
+        public float[] almLowFlow = new float[8];
+
+        public float[] almHighTemp = new float[8];
+        public float[] almLowTemp = new float[8];
+
+        public bool alm_audible = false;
+
+        public bool any_alm_set = false;
+
+        bool zoom = false;
+        bool logErr_1stDis = false;
+
+        public string[] sessSenName = new string[8];
+
+        private int loadChartSeriesNames_TIME = 1;
+        private bool loadChartSeriesNames = false;
+        private int reenable_saveload_time = 5;
+
+        /// <summary>
+        /// Slots hold the session settings by fixed index: 0-3 sensor enable bytes, 4 alarm bits, 5
+        /// graph bits, 6 session name, 7 units, 8 collection frequency, 9 checkBox1, and from 10 on
+        /// sensor names and thresholds. saveConfig and loadConfig must use the same slots.
+        /// </summary>
+        public Config[] ConfigSettings = new Config[50];
+
+        private System.ComponentModel.IContainer components = null;
+
+        public SessionControl()
+        {
+            // The KeyPress, ValueChanged and Paint handlers are attached only here, once per
+            // control. SessionInitialize can run many times without attaching them twice.
+            InitializeComponent();
+            //Set all series to high by default.
+            for (int i = 0; i < checkedListBox2.Items.Count; i++)
+                checkedListBox2.SetItemChecked(i, true);
+
+            //Pick Only current and future dates from the date picker inputs of the session history.
+            datePicker1.MinDate = DateTime.Now.Date;
+            // MinDate is taken from the clock when this runs. A control left open past midnight
+            // still accepts the earlier day until SessionInitialize runs again.
+            datePicker2.MinDate = DateTime.Now.Date;
+
+            TimePicker1.MinDate = DateTime.Now.Date;
+            TimePicker2.MinDate = DateTime.Now.Date;
+
+            txtFlow0.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.TxtDisplayVals_KeyPress);
+            txtFlow1.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.TxtDisplayVals_KeyPress);
+            txtFlow2.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.TxtDisplayVals_KeyPress);
+            txtFlow3.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.TxtDisplayVals_KeyPress);
+            txtFlow4.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.TxtDisplayVals_KeyPress);
+            txtFlow5.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.TxtDisplayVals_KeyPress);
+            txtFlow6.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.TxtDisplayVals_KeyPress);
+            txtFlow7.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.TxtDisplayVals_KeyPress);
+
+            txtTemp0.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.TxtDisplayVals_KeyPress);
+            txtTemp1.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.TxtDisplayVals_KeyPress);
+            txtTemp2.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.TxtDisplayVals_KeyPress);
+            txtTemp3.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.TxtDisplayVals_KeyPress);
+            txtTemp4.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.TxtDisplayVals_KeyPress);
+            txtTemp5.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.TxtDisplayVals_KeyPress);
+            txtTemp6.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.TxtDisplayVals_KeyPress);
+            txtTemp7.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.TxtDisplayVals_KeyPress);
+
+            nudHF0.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudHF1.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudHF2.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudHF3.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudHF4.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudHF5.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudHF6.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudHF7.ValueChanged += new System.EventHandler(nud_ValueChanged);
+
+            nudLF0.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudLF1.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudLF2.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudLF3.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudLF4.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudLF5.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudLF6.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudLF7.ValueChanged += new System.EventHandler(nud_ValueChanged);
+
+            nudHT0.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudHT1.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudHT2.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudHT3.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudHT4.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudHT5.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudHT6.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudHT7.ValueChanged += new System.EventHandler(nud_ValueChanged);
+
+            nudLT0.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudLT1.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudLT2.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudLT3.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudLT4.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudLT5.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudLT6.ValueChanged += new System.EventHandler(nud_ValueChanged);
+            nudLT7.ValueChanged += new System.EventHandler(nud_ValueChanged);
+
+            gbAlarms.Paint += new PaintEventHandler(gBSession_Paint);
+            gbDateTimePicker.Paint += new PaintEventHandler(gBSession_Paint);
+            gbGraphs.Paint += new PaintEventHandler(gBSession_Paint);
+            gbSessCtrls.Paint += new PaintEventHandler(gBSession_Paint);
+            gbSession.Paint += new PaintEventHandler(gBSession_Paint);
+            gbSessionIndc.Paint += new PaintEventHandler(gBSession_Paint);
+        }
+
+        /// <summary>
+        /// Puts the session back to its starting state. The session is marked initialized only when
+        /// openClose is exactly "OPEN", and the match is case-sensitive. Any other value, null
+        /// included, leaves it uninitialized. The timers restart in every case.
+        /// </summary>
+        public void SessionInitialize(string openClose)
+        {
+            //Set all series to high by default.
+            for (int i = 0; i < checkedListBox2.Items.Count; i++)
+                checkedListBox2.SetItemChecked(i, true);
+
+            //Pick Only current and future dates from the date picker inputs of the session history.
+            datePicker1.MinDate = DateTime.Now.Date;
+            datePicker2.MinDate = DateTime.Now.Date;
+
+            TimePicker1.MinDate = DateTime.Now.Date;
+            TimePicker2.MinDate = DateTime.Now.Date;
+
+            name = null;
+            mac = null;
+            ip = null;
+            filename = null;
+
+            devIdx = 0;
+            tabIdx = 0;
+
+            dev_update = false;
+            history_collected = false;
+            new_dataPoint = false;
+            alm_audible = false;
+
+            curPoint = 0;
+            collection_freq = MILLSEC;
+            numChartPts = 0;
+
+            sessIdx = null;
+
+            hisStartPtr = 0;
+            hisEndStamp = DateTime.MinValue;
+            hisArrsFull = false;
+
+            datPtr = 0;
+            ptsCollecedDurHisLog = 0;
+
+            // Only the Flow/Temp history is zeroed here, so stale readings cannot be charted or
+            // logged for the new session.
+            Array.Clear(Flow0, 0, Flow0.Length);
+            Array.Clear(Flow1, 0, Flow1.Length);
+            Array.Clear(Flow2, 0, Flow2.Length);
+            Array.Clear(Flow3, 0, Flow3.Length);
+            Array.Clear(Flow4, 0, Flow4.Length);
+            Array.Clear(Flow5, 0, Flow5.Length);
+            Array.Clear(Flow6, 0, Flow6.Length);
+            Array.Clear(Flow7, 0, Flow7.Length);
+
+            Array.Clear(Temp0, 0, Temp0.Length);
+            Array.Clear(Temp1, 0, Temp1.Length);
+            Array.Clear(Temp2, 0, Temp2.Length);
+            Array.Clear(Temp3, 0, Temp3.Length);
+            Array.Clear(Temp4, 0, Temp4.Length);
+            Array.Clear(Temp5, 0, Temp5.Length);
+            Array.Clear(Temp6, 0, Temp6.Length);
+            Array.Clear(Temp7, 0, Temp7.Length);
+
+            for (int i = 0; i < 8; i++)
+            {
+                Flow[i] = (float)0.0;
+                Temp[i] = (float)0.0;
+                flow_high_enabled[i] = false;
+                flow_low_enabled[i] = false;
+                temp_high_enabled[i] = false;
+                temp_low_enabled[i] = false;
+
+                flow_high_set[i] = false;
+                flow_low_set[i] = false;
+                temp_high_set[i] = false;
+                temp_low_set[i] = false;
+
+                almHighFlow[i] = 0;
+                almLowFlow[i] = 0;
+
+                almHighTemp[i] = 0;
+                almLowTemp[i] = 0;
+
+                last_flow_high_set[i] = false;
+                last_flow_low_set[i] = false;
+                last_temp_high_set[i] = false;
+                last_temp_low_set[i] = false;
+            }
+
+            cbUnits.SelectedIndex = 0;
+            units = "Metric";
+            cbGraphView.SelectedIndex = 0;
+
+            updateSessionName = false;
+            his_start = false;
+
+            any_alm_set = false;
+
+            chart1PauseCts = 0;
+            chart2PauseCts = 0;
+
+            logErr_1stDis = false;
+
+            if (openClose == "OPEN")
+            {
+                is_initalized = true;
+            }
+            else
+            {
+                is_initalized = false;
+            }
+
+            // The state goes to IDLE before the timers start, so the first tick never sees the
+            // previous session's state.
+            SESSION_STATE = STATE.IDLE;
+
+            tmrLogger.Start();
+            // nudColFreq is scaled by MILLSEC to get milliseconds. A Windows Forms Timer needs an
+            // interval of at least 1, so a zero frequency makes this line throw.
+            tmrPreSesStart.Interval = (int)(nudColFreq.Value * MILLSEC);
+            tmrPreSesStart.Start();
+            trmZoom.Start();
+
+            initCategories();
+            
+        }
+
+        /// <summary>
+        /// Settings are applied only when loading is requested and handleXML returns 0. On any
+        /// other status the current controls stay as they are.
+        /// </summary>
+        public void initConfig()
+        {
+            int sts = 0;
+
+            if (bloadConfig == true)
+            {
+                if ((sts = handleXML(STR_READ, loadcfgfilepath)) == 0)
+                {
+                    loadConfig();
+                }             
+            }
+
+        }
+
+        /// <summary>
+        /// Until a saved name is loaded or the user enters one, the session is named after the
+        /// device MAC.
+        /// </summary>
+        public void initName()
+        {
+            lblMac.Text = mac;
+            sessName = mac;
+        }
+
+        /// <summary>
+        /// Packs the checkbox states into hex bytes and writes the names and thresholds as text
+        /// into ConfigSettings. loadConfig reverses this slot for slot.
+        /// </summary>
+        public void saveConfig()
+        {
+            int i;
+
+            int id = 0;
+            byte flow4bit = 0;
+            byte flow3bit = 0;
+            byte flow5bit = 0;
+            byte flow7bit = 0;
+
+            byte temp4bit = 0;
+            byte temp3bit = 0;
+            byte temp5bit = 0;
+            byte temp7bit = 0;
+
+            byte alarmBits = 0;
+            byte sensBits = 0;
+
+            // checkedListBox1 is interleaved in groups of four. Item i goes into byte (i mod 4) at
+            // bit i/4. For example, item 9 goes to temp4bit bit 2 and item 14 goes to flow3bit bit
+            // 3. A byte has eight bits, so 32 items at most fit.
+            for (i = 0; i < checkedListBox1.Items.Count; i++)
+            {
+                //Encode Flow 4 Bits into the Flowmeter Config Encoding.
+                switch (i)
+                {
+                    case 0:
+                    case 4:
+                    case 8:
+                    case 12:
+                    case 16:
+                    case 20:
+                    case 24:
+                    case IDX_FLOW3_HIGH_THRESH:
+                        {
+                            id = (i / 4);
+                            // Each bit position is written only once per byte, so += here works
+                            // like a bitwise OR.
+                            flow4bit += (byte)(Convert.ToByte(checkedListBox1.GetItemChecked(i)) << id);
+                        }
+                        break;
+                    case 1:
+                    case 5:
+                    case 9:
+                    case 13:
+                    case 17:
+                    case 21:
+                    case 25:
+                    case IDX_FLOW4_HIGH_THRESH:
+                        {
+                            id = ((i - 1) / 4);
+                            temp4bit += (byte)(Convert.ToByte(checkedListBox1.GetItemChecked(i)) << id);
+                        }
+                        break;
+                    case 2:
+                    case 6:
+                    case 10:
+                    case 14:
+                    case 18:
+                    case 22:
+                    case 26:
+                    case IDX_FLOW5_HIGH_THRESH:
+                        {
+                            id = ((i - 2) / 4);
+                            flow3bit += (byte)(Convert.ToByte(checkedListBox1.GetItemChecked(i)) << id);
+                        }
+                        break;
+                    case 3:
+                    case 7:
+                    case 11:
+                    case 15:
+                    case 19:
+                    case 23:
+                    case 27:
+                    default:
+                        {
+                            id = ((i - 3) / 4);
+                            temp3bit += (byte)(Convert.ToByte(checkedListBox1.GetItemChecked(i)) << id);
+                        }
+                        break;
+                }
+            }
+
+            // The first half of checkedListBox2 holds alarm enables at bits 0 upward. The second
+            // half holds graph enables, shifted by i - 8, so this assumes 16 items, 8 per half.
+            for (i = 0; i < (checkedListBox2.Items.Count / 2); i++)
+            {
+                id = i;
+                alarmBits += (byte)(Convert.ToByte(checkedListBox2.GetItemChecked(i)) << id);
+            }
+            for (i = (checkedListBox2.Items.Count / 2); i < checkedListBox2.Items.Count; i++)
+            {
+                id = i - 8;
+                sensBits += (byte)(Convert.ToByte(checkedListBox2.GetItemChecked(i)) << id);
+            }
+
+            //Write Flowmeter Config
+            ConfigSettings[0].Content = flow4bit.ToString("X2");
+            ConfigSettings[1].Content = temp4bit.ToString("X2");
+            ConfigSettings[2].Content = flow3bit.ToString("X2");
+            ConfigSettings[3].Content = temp3bit.ToString("X2");
+
+            //Write Alarm Config
+            ConfigSettings[4].Content = alarmBits.ToString("X2");
+
+            //Write Sensor Graph Config
+            ConfigSettings[5].Content = sensBits.ToString("X2");
+
+            ConfigSettings[6].Content = sessName;
+
+            // The units are stored as the combo index rather than its text, so reordering the
+            // cbUnits items changes what a saved file means.
+            ConfigSettings[7].Content = (cbUnits.SelectedIndex).ToString();
+
+            ConfigSettings[8].Content = (nudColFreq.Value).ToString();
+
+            ConfigSettings[9].Content = (checkBox1.Checked).ToString();
+
+            ConfigSettings[IDX_SENSOR1_NAME].Content = gbS1.Text;
+            ConfigSettings[IDX_SENSOR2_NAME].Content = gbS2.Text;
+            ConfigSettings[IDX_SENSOR3_NAME].Content = gbS3.Text;
+            ConfigSettings[IDX_SENSOR4_NAME].Content = gbS4.Text;
+            ConfigSettings[IDX_SENSOR5_NAME].Content = gbS5.Text;
+            ConfigSettings[IDX_SENSOR6_NAME].Content = gbS6.Text;
+            ConfigSettings[16].Content = gbS7.Text;
+            ConfigSettings[IDX_SENSOR8_NAME].Content = gbS8.Text;
+
+            ConfigSettings[IDX_FLOW1_LOW_THRESH].Content = nudLF0.Value.ToString();
+            ConfigSettings[IDX_FLOW2_LOW_THRESH].Content = nudLF1.Value.ToString();
+            ConfigSettings[IDX_FLOW3_LOW_THRESH].Content = nudLF2.Value.ToString();
+            ConfigSettings[IDX_FLOW4_LOW_THRESH].Content = nudLF3.Value.ToString();
+            ConfigSettings[IDX_FLOW5_LOW_THRESH].Content = nudLF4.Value.ToString();
+            ConfigSettings[IDX_FLOW6_LOW_THRESH].Content = nudLF5.Value.ToString();
+            ConfigSettings[IDX_FLOW7_LOW_THRESH].Content = nudLF6.Value.ToString();
+            ConfigSettings[IDX_FLOW8_LOW_THRESH].Content = nudLF7.Value.ToString();
+
+            ConfigSettings[IDX_FLOW1_HIGH_THRESH].Content = nudHF0.Value.ToString();
+            ConfigSettings[IDX_FLOW2_HIGH_THRESH].Content = nudHF1.Value.ToString();
+            ConfigSettings[IDX_FLOW3_HIGH_THRESH].Content = nudHF2.Value.ToString();
+            ConfigSettings[IDX_FLOW4_HIGH_THRESH].Content = nudHF3.Value.ToString();
+            ConfigSettings[IDX_FLOW5_HIGH_THRESH].Content = nudHF4.Value.ToString();
+            ConfigSettings[IDX_FLOW6_HIGH_THRESH].Content = nudHF5.Value.ToString();
+            ConfigSettings[IDX_FLOW7_HIGH_THRESH].Content = nudHF6.Value.ToString();
+            ConfigSettings[IDX_FLOW8_HIGH_THRESH].Content = nudHF7.Value.ToString();
+
+            ConfigSettings[IDX_TEMP1_LOW_THRESH].Content = nudLT0.Value.ToString();
+            ConfigSettings[IDX_TEMP2_LOW_THRESH].Content = nudLT1.Value.ToString();
+            ConfigSettings[IDX_TEMP3_LOW_THRESH].Content = nudLT2.Value.ToString();
+            ConfigSettings[IDX_TEMP4_LOW_THRESH].Content = nudLT3.Value.ToString();
+            ConfigSettings[IDX_TEMP5_LOW_THRESH].Content = nudLT4.Value.ToString();
+            ConfigSettings[IDX_TEMP6_LOW_THRESH].Content = nudLT5.Value.ToString();
+            ConfigSettings[IDX_TEMP7_LOW_THRESH].Content = nudLT6.Value.ToString();
+            ConfigSettings[IDX_TEMP8_LOW_THRESH].Content = nudLT7.Value.ToString();
+
+            ConfigSettings[IDX_TEMP1_HIGH_THRESH].Content = nudHT0.Value.ToString();
+            ConfigSettings[IDX_TEMP2_HIGH_THRESH].Content = nudHT1.Value.ToString();
+            ConfigSettings[IDX_TEMP3_HIGH_THRESH].Content = nudHT2.Value.ToString();
+            ConfigSettings[IDX_TEMP4_HIGH_THRESH].Content = nudHT3.Value.ToString();
+            ConfigSettings[IDX_TEMP5_HIGH_THRESH].Content = nudHT4.Value.ToString();
+            ConfigSettings[IDX_TEMP6_HIGH_THRESH].Content = nudHT5.Value.ToString();
+            ConfigSettings[IDX_TEMP7_HIGH_THRESH].Content = nudHT6.Value.ToString();
+            ConfigSettings[IDX_TEMP8_HIGH_THRESH].Content = nudHT7.Value.ToString();
+        }
+
+        /// <summary>
+        /// Applies a parsed settings file to the controls. Convert.ToByte with base 16 throws on
+        /// non-hex text or values above FF. The TryParse calls give 0 or false on bad text.
+        /// NumericUpDown throws if a parsed value lies outside its Minimum/Maximum.
+        /// </summary>
+        private void loadConfig()
+        {
+            int i;
+            decimal d;
+            bool b;
+            byte id;
+
+
+            for (i = 0; i < checkedListBox1.Items.Count; i++)
+            {
+                //Decode Flow 4 Bits from the Flowmeter Config Encoding.
+                switch (i)
+                {
+                    case 0:
+                    case 4:
+                    case 8:
+                    case 12:
+                    case 16:
+                    case 20:
+                    case 24:
+                    case IDX_FLOW3_HIGH_THRESH:
+                        {
+                            //parse config, set flow4
+                            id = Convert.ToByte(ConfigSettings[0].Content, 16);
+                            // Each item reads from the same byte and bit saveConfig wrote it to,
+                            // for example item 9 from slot 1, bit 2.
+                            b = getBit(id, (i / 4));
+                            checkedListBox1.SetItemChecked(i, b);
+                        }
+                        break;
+                    case 1:
+                    case 5:
+                    case 9:
+                    case 13:
+                    case 17:
+                    case 21:
+                    case 25:
+                    case IDX_FLOW4_HIGH_THRESH:
+                        {
+                            //parse config, set temp4
+                            id = Convert.ToByte(ConfigSettings[1].Content, 16);
+                            b = getBit(id, ((i - 1) / 4));
+                            checkedListBox1.SetItemChecked(i, b);
+                        }
+                        break;
+                    case 2:
+                    case 6:
+                    case 10:
+                    case 14:
+                    case 18:
+                    case 22:
+                    case 26:
+                    case IDX_FLOW5_HIGH_THRESH:
+                        {
+                            //parse config, set flow3
+                            id = Convert.ToByte(ConfigSettings[2].Content, 16);
+                            b = getBit(id, ((i - 2) / 4));
+                            checkedListBox1.SetItemChecked(i, b);
+                        }
+                        break;
+                    case 3:
+                    case 7:
+                    case 11:
+                    case 15:
+                    case 19:
+                    case 23:
+                    case 27:
+                    default:
+                        {
+                            //parse config, set temp3
+                            id = Convert.ToByte(ConfigSettings[3].Content, 16);
+                            b = getBit(id, ((i - 3) / 4));
+                            checkedListBox1.SetItemChecked(i, b);
+                        }
+                        break;
+                }
+            }
+            // This runs after every sensor checkbox is restored, so the alarm enables follow the
+            // loaded sensor set before the alarm bits are read.
+            handleAlarmEnableChecks();
+
+            //Read Alarm Enable Config
+            id = Convert.ToByte(ConfigSettings[4].Content, 16);
+            for (i = 0; i < (checkedListBox2.Items.Count / 2); i++)
+            {
+                b = getBit(id, i);
+                checkedListBox2.SetItemChecked(i, b);
+            }
+
+            //Read Sensor Graph Config
+            id = Convert.ToByte(ConfigSettings[5].Content, 16);
+            for (i = (checkedListBox2.Items.Count / 2); i < checkedListBox2.Items.Count; i++)
+            {
+                // i - 8 mirrors saveConfig: graph items 8-15 come from bits 0-7 of slot 5.
+                b = getBit(id, (i - 8));
+                checkedListBox2.SetItemChecked(i, b);
+            }
+            // This runs only after both halves of checkedListBox2 are restored, so the series
+            // visibility matches the whole loaded set.
+            handleSeriesEnableChecks();
+
+
+            sessName = ConfigSettings[6].Content;
+
+            // An unparsable units entry gives 0, which selects the first units entry.
+            int.TryParse(ConfigSettings[7].Content, out i);
+
+            cbUnits.SelectedIndex = i;
+
+            decimal.TryParse(ConfigSettings[8].Content, out d);
+
+            // An unparsable or missing frequency gives 0, which the control accepts only if its
+            // Minimum allows 0.
+            nudColFreq.Value = d;
+
+            bool.TryParse(ConfigSettings[9].Content, out b);
+
+            checkBox1.Checked = b;
+
+            gbS1.Text = ConfigSettings[IDX_SENSOR1_NAME].Content;
+            gbS2.Text = ConfigSettings[IDX_SENSOR2_NAME].Content;
+            gbS3.Text = ConfigSettings[IDX_SENSOR3_NAME].Content;
+            gbS4.Text = ConfigSettings[IDX_SENSOR4_NAME].Content;
+            gbS5.Text = ConfigSettings[IDX_SENSOR5_NAME].Content;
+            gbS6.Text = ConfigSettings[IDX_SENSOR6_NAME].Content;
+            gbS7.Text = ConfigSettings[16].Content;
+            gbS8.Text = ConfigSettings[IDX_SENSOR8_NAME].Content;
+
+            // The headers are rebuilt only after every sensor name is in place. The two flags then
+            // let the timers rename the chart series and the session label on a later tick rather
+            // than here.
+            editSensorHeaders();
+            loadChartSeriesNames = true;
+            updateSessionName = true;
+
+            // Each threshold is assigned to its control. Assigning raises nud_ValueChanged, so the
+            // alarm limits follow the loaded values through the same path as user edits.
+            decimal.TryParse(ConfigSettings[IDX_FLOW1_LOW_THRESH].Content, out d);
+            nudLF0.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_FLOW2_LOW_THRESH].Content, out d);
+            nudLF1.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_FLOW3_LOW_THRESH].Content, out d);
+            nudLF2.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_FLOW4_LOW_THRESH].Content, out d);
+            nudLF3.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_FLOW5_LOW_THRESH].Content, out d);
+            nudLF4.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_FLOW6_LOW_THRESH].Content, out d);
+            nudLF5.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_FLOW7_LOW_THRESH].Content, out d);
+            nudLF6.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_FLOW8_LOW_THRESH].Content, out d);
+            nudLF7.Value = d;
+
+            decimal.TryParse(ConfigSettings[IDX_FLOW1_HIGH_THRESH].Content, out d);
+            nudHF0.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_FLOW2_HIGH_THRESH].Content, out d);
+            nudHF1.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_FLOW3_HIGH_THRESH].Content, out d);
+            nudHF2.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_FLOW4_HIGH_THRESH].Content, out d);
+            nudHF3.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_FLOW5_HIGH_THRESH].Content, out d);
+            nudHF4.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_FLOW6_HIGH_THRESH].Content, out d);
+            nudHF5.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_FLOW7_HIGH_THRESH].Content, out d);
+            nudHF6.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_FLOW8_HIGH_THRESH].Content, out d);
+            nudHF7.Value = d;
+
+            decimal.TryParse(ConfigSettings[IDX_TEMP1_LOW_THRESH].Content, out d);
+            nudLT0.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_TEMP2_LOW_THRESH].Content, out d);
+            nudLT1.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_TEMP3_LOW_THRESH].Content, out d);
+            nudLT2.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_TEMP4_LOW_THRESH].Content, out d);
+            nudLT3.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_TEMP5_LOW_THRESH].Content, out d);
+            nudLT4.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_TEMP6_LOW_THRESH].Content, out d);
+            nudLT5.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_TEMP7_LOW_THRESH].Content, out d);
+            nudLT6.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_TEMP8_LOW_THRESH].Content, out d);
+            nudLT7.Value = d;
+
+            decimal.TryParse(ConfigSettings[IDX_TEMP1_HIGH_THRESH].Content, out d);
+            nudHT0.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_TEMP2_HIGH_THRESH].Content, out d);
+            nudHT1.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_TEMP3_HIGH_THRESH].Content, out d);
+            nudHT2.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_TEMP4_HIGH_THRESH].Content, out d);
+            nudHT3.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_TEMP5_HIGH_THRESH].Content, out d);
+            nudHT4.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_TEMP6_HIGH_THRESH].Content, out d);
+            nudHT5.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_TEMP7_HIGH_THRESH].Content, out d);
+            nudHT6.Value = d;
+            decimal.TryParse(ConfigSettings[IDX_TEMP8_HIGH_THRESH].Content, out d);
+            nudHT7.Value = d;
+        }
+
+    }
+
+}
