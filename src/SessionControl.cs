@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
@@ -128,6 +129,78 @@ namespace FlowmeterLogger
         /// sensor names and thresholds. saveConfig and loadConfig must use the same slots.
         /// </summary>
         public Config[] ConfigSettings = new Config[50];
+
+        private const int MILLSEC = 1000;
+        private const string STR_READ = "READ";
+        private const string STR_WRITE = "WRITE";
+        private const string XML_ROOT = "FlowmeterLoggerSettings";
+        // Points kept in each chart series; past this the oldest goes.
+        private const int MAX_CHART_PTS = 600;
+        // trmZoom ticks that a chart stays zoomed before it follows live data again.
+        private const int ZOOM_PAUSE_TICKS = 30;
+
+        private const int IDX_SENSOR1_NAME = 10;
+        private const int IDX_SENSOR2_NAME = 11;
+        private const int IDX_SENSOR3_NAME = 12;
+        private const int IDX_SENSOR4_NAME = 13;
+        private const int IDX_SENSOR5_NAME = 14;
+        private const int IDX_SENSOR6_NAME = 15;
+        private const int IDX_SENSOR8_NAME = 17;
+        private const int IDX_FLOW1_LOW_THRESH = 18;
+        private const int IDX_FLOW2_LOW_THRESH = 19;
+        private const int IDX_FLOW3_LOW_THRESH = 20;
+        private const int IDX_FLOW4_LOW_THRESH = 21;
+        private const int IDX_FLOW5_LOW_THRESH = 22;
+        private const int IDX_FLOW6_LOW_THRESH = 23;
+        private const int IDX_FLOW7_LOW_THRESH = 24;
+        private const int IDX_FLOW8_LOW_THRESH = 25;
+        private const int IDX_FLOW1_HIGH_THRESH = 26;
+        private const int IDX_FLOW2_HIGH_THRESH = 27;
+        private const int IDX_FLOW3_HIGH_THRESH = 28;
+        private const int IDX_FLOW4_HIGH_THRESH = 29;
+        private const int IDX_FLOW5_HIGH_THRESH = 30;
+        private const int IDX_FLOW6_HIGH_THRESH = 31;
+        private const int IDX_FLOW7_HIGH_THRESH = 32;
+        private const int IDX_FLOW8_HIGH_THRESH = 33;
+        private const int IDX_TEMP1_LOW_THRESH = 34;
+        private const int IDX_TEMP2_LOW_THRESH = 35;
+        private const int IDX_TEMP3_LOW_THRESH = 36;
+        private const int IDX_TEMP4_LOW_THRESH = 37;
+        private const int IDX_TEMP5_LOW_THRESH = 38;
+        private const int IDX_TEMP6_LOW_THRESH = 39;
+        private const int IDX_TEMP7_LOW_THRESH = 40;
+        private const int IDX_TEMP8_LOW_THRESH = 41;
+        private const int IDX_TEMP1_HIGH_THRESH = 42;
+        private const int IDX_TEMP2_HIGH_THRESH = 43;
+        private const int IDX_TEMP3_HIGH_THRESH = 44;
+        private const int IDX_TEMP4_HIGH_THRESH = 45;
+        private const int IDX_TEMP5_HIGH_THRESH = 46;
+        private const int IDX_TEMP6_HIGH_THRESH = 47;
+        private const int IDX_TEMP7_HIGH_THRESH = 48;
+        private const int IDX_TEMP8_HIGH_THRESH = 49;
+
+        public enum STATE { IDLE, WAITING, LOGGING }
+        public STATE SESSION_STATE = STATE.IDLE;
+
+        //Ring position and history window, handed over from the device on each new sample.
+        public long datPtr = 0;
+        public long hisStartPtr = 0;
+        public DateTime hisEndStamp;
+
+        public string units = "Metric";
+        public bool updateSessionName = false;
+        public bool his_start = false;
+        public bool bloadConfig = false;
+        public int chart1PauseCts = 0;
+        public int chart2PauseCts = 0;
+        public string sessName = null;
+        public string loadcfgfilepath = null;
+
+        //Set when a check changes; the next tmrLogger tick applies the checks.
+        private bool checksChanged = false;
+        //The history log window chosen with the Start button.
+        private DateTime logStart;
+        private DateTime logEnd;
 
         private System.ComponentModel.IContainer components = null;
 
@@ -746,6 +819,385 @@ namespace FlowmeterLogger
             nudHT7.Value = d;
         }
 
+
+        /// <summary>
+        /// Fills every settings slot with an empty Config named after what the slot holds.
+        /// </summary>
+        public void initCategories()
+        {
+            string[] names = { "FlowHighAlarms", "TempHighAlarms", "FlowLowAlarms", "TempLowAlarms", "AlarmEnables", "GraphEnables", "SessionName", "Units", "CollectionFrequency", "AudibleAlarm" };
+
+            for (int i = 0; i < ConfigSettings.Length; i++)
+            {
+                if (i < IDX_SENSOR1_NAME)
+                    ConfigSettings[i] = new Config(names[i]);
+                else if (i < IDX_FLOW1_LOW_THRESH)
+                    ConfigSettings[i] = new Config("Sensor" + (i - IDX_SENSOR1_NAME + 1) + "Name");
+                else
+                    ConfigSettings[i] = new Config(((i < IDX_TEMP1_LOW_THRESH) ? "Flow" : "Temp") + ((i - IDX_FLOW1_LOW_THRESH) % 8 + 1) + ((((i - IDX_FLOW1_LOW_THRESH) / 8) % 2 == 0) ? "LowThresh" : "HighThresh"));
+            }
+        }
+
+        /// <summary>
+        /// STR_WRITE writes the Content of every slot to the XML file at path; STR_READ reads it
+        /// back. Returns 0, or 1 when the file cannot be written, read, or lacks a slot; a failed
+        /// read leaves every slot as it was.
+        /// </summary>
+        public int handleXML(string mode, string path)
+        {
+            try
+            {
+                System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+
+                if (mode == STR_WRITE)
+                {
+                    System.Xml.XmlNode root = doc.AppendChild(doc.CreateElement(XML_ROOT));
+                    foreach (Config slot in ConfigSettings)
+                        root.AppendChild(doc.CreateElement(slot.Name)).InnerText = slot.Content ?? "";
+                    doc.Save(path);
+                    return 0;
+                }
+
+                doc.Load(path);
+                System.Xml.XmlNode[] nodes = ConfigSettings.Select(slot => doc.SelectSingleNode("/" + XML_ROOT + "/" + slot.Name)).ToArray();
+                if (nodes.Contains(null))
+                    return 1;
+                for (int i = 0; i < nodes.Length; i++)
+                    ConfigSettings[i].Content = nodes[i].InnerText;
+                return 0;
+            }
+            catch (Exception)
+            {
+                return 1;
+            }
+        }
+
+        private bool getBit(byte b, int pos)
+        {
+            return (b & (1 << pos)) != 0;
+        }
+
+        private string sensorName(int k)
+        {
+            return Controls.Find("gbS" + (k + 1), true)[0].Text;
+        }
+
+        /// <summary>
+        /// The readings in the units chosen in cbUnits: Imperial shows flow in US gal/min and
+        /// temperature in F.
+        /// </summary>
+        private float shownFlow(int k)
+        {
+            return (units == "Imperial") ? Flow[k] * 0.264172f : Flow[k];
+        }
+
+        private float shownTemp(int k)
+        {
+            return (units == "Imperial") ? Temp[k] * 9 / 5 + 32 : Temp[k];
+        }
+
+        /// <summary>
+        /// An alarm is enabled when its sensor's alarm enable (checkedListBox2 items 0-7) and its
+        /// own item in checkedListBox1 are both checked.
+        /// </summary>
+        public void handleAlarmEnableChecks()
+        {
+            for (int k = 0; k < 8; k++)
+            {
+                bool sensorOn = checkedListBox2.GetItemChecked(k);
+                flow_high_enabled[k] = sensorOn && checkedListBox1.GetItemChecked(4 * k);
+                temp_high_enabled[k] = sensorOn && checkedListBox1.GetItemChecked(4 * k + 1);
+                flow_low_enabled[k] = sensorOn && checkedListBox1.GetItemChecked(4 * k + 2);
+                temp_low_enabled[k] = sensorOn && checkedListBox1.GetItemChecked(4 * k + 3);
+            }
+        }
+
+        public void handleSeriesEnableChecks()
+        {
+            for (int k = 0; k < 8; k++)
+                chart1.Series[k].Enabled = chart2.Series[k].Enabled = checkedListBox2.GetItemChecked(k + 8);
+        }
+
+        public void editSensorHeaders()
+        {
+            for (int k = 0; k < 8; k++)
+            {
+                csvHeader[3 + 2 * k] = sensorName(k) + " Temp";
+                csvHeader[4 + 2 * k] = sensorName(k) + " Flow";
+            }
+        }
+
+        private void TxtDisplayVals_KeyPress(object sender, KeyPressEventArgs e)
+        {
+            e.Handled = true;
+        }
+
+        private void gBSession_Paint(object sender, PaintEventArgs e)
+        {
+            GroupBox box = (GroupBox)sender;
+            SizeF caption = e.Graphics.MeasureString(box.Text, box.Font);
+
+            e.Graphics.Clear(box.BackColor);
+            using (Brush brush = new SolidBrush(Color.SteelBlue))
+            using (Pen pen = new Pen(brush))
+            {
+                e.Graphics.DrawRectangle(pen, 0, caption.Height / 2, box.Width - 1, box.Height - caption.Height / 2 - 1);
+                e.Graphics.FillRectangle(new SolidBrush(box.BackColor), 6, 0, caption.Width, caption.Height);
+                e.Graphics.DrawString(box.Text, box.Font, brush, 6, 0);
+            }
+        }
+
+        /// <summary>
+        /// The box's name gives the threshold and the sensor index: nudHF3 is the Flow High
+        /// threshold of sensor 4.
+        /// </summary>
+        private void nud_ValueChanged(object sender, EventArgs e)
+        {
+            NumericUpDown nud = (NumericUpDown)sender;
+            float[] thresholds;
+
+            switch (nud.Name.Substring(3, 2))
+            {
+                case "HF": thresholds = almHighFlow; break;
+                case "LF": thresholds = almLowFlow; break;
+                case "HT": thresholds = almHighTemp; break;
+                default: thresholds = almLowTemp; break;
+            }
+            thresholds[nud.Name[5] - '0'] = (float)nud.Value;
+        }
+
+        // ItemCheck comes before the check changes, so the next tmrLogger tick applies it.
+        private void checkedListBox_ItemCheck(object sender, ItemCheckEventArgs e)
+        {
+            checksChanged = true;
+        }
+
+        private void checkBox1_CheckedChanged(object sender, EventArgs e)
+        {
+            alm_audible = checkBox1.Checked;
+        }
+
+        private void cbUnits_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            units = cbUnits.Text;
+        }
+
+        private void nudColFreq_ValueChanged(object sender, EventArgs e)
+        {
+            collection_freq = (int)(nudColFreq.Value * MILLSEC);
+            tmrPreSesStart.Interval = collection_freq;
+        }
+
+        private void tmrLogger_Tick(object sender, EventArgs e)
+        {
+            if (checksChanged)
+            {
+                checksChanged = false;
+                handleAlarmEnableChecks();
+                handleSeriesEnableChecks();
+            }
+
+            any_alm_set = false;
+            for (int k = 0; k < 8; k++)
+            {
+                float flow = shownFlow(k);
+                float temp = shownTemp(k);
+
+                Controls.Find("txtFlow" + k, true)[0].Text = flow.ToString("F2");
+                Controls.Find("txtTemp" + k, true)[0].Text = temp.ToString("F2");
+
+                checkAlarm(k, "Flow High", flow_high_enabled, flow_high_set, last_flow_high_set, flow, almHighFlow[k], flow > almHighFlow[k]);
+                checkAlarm(k, "Temp High", temp_high_enabled, temp_high_set, last_temp_high_set, temp, almHighTemp[k], temp > almHighTemp[k]);
+                checkAlarm(k, "Flow Low", flow_low_enabled, flow_low_set, last_flow_low_set, flow, almLowFlow[k], flow < almLowFlow[k]);
+                checkAlarm(k, "Temp Low", temp_low_enabled, temp_low_set, last_temp_low_set, temp, almLowTemp[k], temp < almLowTemp[k]);
+            }
+
+            if (updateSessionName)
+            {
+                gbSession.Text = sessName;
+                updateSessionName = false;
+            }
+
+            if (loadChartSeriesNames)
+            {
+                for (int k = 0; k < 8; k++)
+                    chart1.Series[k].LegendText = chart2.Series[k].LegendText = sensorName(k);
+                loadChartSeriesNames = false;
+            }
+
+            if ((SESSION_STATE == STATE.WAITING) && (DateTime.Now >= logStart))
+            {
+                his_start = true;
+                SESSION_STATE = STATE.LOGGING;
+            }
+            else if ((SESSION_STATE == STATE.LOGGING) && (DateTime.Now >= logEnd))
+            {
+                his_start = false;
+                SESSION_STATE = STATE.IDLE;
+                writeHistoryLog();
+            }
+            lblState.Text = SESSION_STATE.ToString();
+        }
+
+        /// <summary>
+        /// Sets one alarm from its enable and whether the shown value is beyond its threshold. A
+        /// change from the last reported state gives one notice, and a beep when audible.
+        /// </summary>
+        private void checkAlarm(int k, string which, bool[] enabled, bool[] set, bool[] last, float value, float threshold, bool beyond)
+        {
+            set[k] = enabled[k] && beyond;
+            any_alm_set |= set[k];
+
+            if (set[k] != last[k])
+            {
+                popAlm.addAlarm(sensorName(k) + " " + which + (set[k] ? " set: " : " cleared: ") + value.ToString("F2") + " (threshold " + threshold + ")");
+                if (alm_audible)
+                    System.Media.SystemSounds.Beep.Play();
+                last[k] = set[k];
+            }
+        }
+
+        private void tmrPreSesStart_Tick(object sender, EventArgs e)
+        {
+            numChartPts++;
+            for (int k = 0; k < 8; k++)
+            {
+                addChartPoint(chart1.Series[k], shownFlow(k));
+                addChartPoint(chart2.Series[k], shownTemp(k));
+            }
+        }
+
+        private void addChartPoint(Series series, float value)
+        {
+            series.Points.AddXY(numChartPts, value);
+            if (series.Points.Count > MAX_CHART_PTS)
+                series.Points.RemoveAt(0);
+        }
+
+        private void cbGraphView_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            chart1.Visible = (cbGraphView.SelectedIndex != 2);
+            chart2.Visible = (cbGraphView.SelectedIndex != 1);
+        }
+
+        private void trmZoom_Tick(object sender, EventArgs e)
+        {
+            chart1PauseCts = zoomPause(chart1, chart1PauseCts);
+            chart2PauseCts = zoomPause(chart2, chart2PauseCts);
+        }
+
+        /// <summary>
+        /// Counts the ticks that a chart stays zoomed. After ZOOM_PAUSE_TICKS its zoom is reset,
+        /// so that it follows live data again.
+        /// </summary>
+        private int zoomPause(Chart chart, int count)
+        {
+            AxisScaleView view = chart.ChartAreas[0].AxisX.ScaleView;
+
+            if (!view.IsZoomed)
+                return 0;
+            if (++count < ZOOM_PAUSE_TICKS)
+                return count;
+            view.ZoomReset(0);
+            return 0;
+        }
+
+        /// <summary>
+        /// Writes csvHeader, then the last ptsCollecedDurHisLog samples of the ring, the newest
+        /// just before datPtr, to filename. A write error is shown the first time only.
+        /// </summary>
+        private void writeHistoryLog()
+        {
+            float[][] temps = { Temp0, Temp1, Temp2, Temp3, Temp4, Temp5, Temp6, Temp7 };
+            float[][] flows = { Flow0, Flow1, Flow2, Flow3, Flow4, Flow5, Flow6, Flow7 };
+
+            try
+            {
+                using (System.IO.StreamWriter file = new System.IO.StreamWriter(filename))
+                {
+                    file.WriteLine(string.Join(",", csvHeader));
+                    for (long n = Math.Min(ptsCollecedDurHisLog, Stamp.Length); n > 0; n--)
+                    {
+                        long p = (datPtr - n + Stamp.Length) % Stamp.Length;
+                        StringBuilder row = new StringBuilder(sessName + "," + logStart.ToString("yyyy-MM-dd") + "," + Stamp[p].ToString("yyyy-MM-dd HH:mm:ss"));
+                        for (int k = 0; k < 8; k++)
+                            row.Append(FormattableString.Invariant($",{temps[k][p]},{flows[k][p]}"));
+                        file.WriteLine(row);
+                    }
+                }
+                history_collected = true;
+            }
+            catch (Exception ex)
+            {
+                if (!logErr_1stDis)
+                {
+                    logErr_1stDis = true;
+                    MessageBox.Show("The history log could not be written: " + ex.Message, "History Log");
+                }
+            }
+        }
+
+        private void btnStart_Click(object sender, EventArgs e)
+        {
+            DateTime start = datePicker1.Value.Date + TimePicker1.Value.TimeOfDay;
+            DateTime end = datePicker2.Value.Date + TimePicker2.Value.TimeOfDay;
+
+            if (end <= start)
+            {
+                MessageBox.Show("The end of the history log must come after its start.", "History Log");
+                return;
+            }
+            using (SaveFileDialog dlg = new SaveFileDialog { Filter = "CSV files (*.csv)|*.csv" })
+            {
+                if (dlg.ShowDialog() != DialogResult.OK)
+                    return;
+                filename = dlg.FileName;
+            }
+            logStart = start;
+            logEnd = end;
+            SESSION_STATE = STATE.WAITING;
+        }
+
+        // A waiting log is cancelled. A running one ends on the next tick, which writes the file.
+        private void btnStop_Click(object sender, EventArgs e)
+        {
+            if (SESSION_STATE == STATE.WAITING)
+                SESSION_STATE = STATE.IDLE;
+            logEnd = DateTime.MinValue;
+        }
+
+        private void btnSessName_Click(object sender, EventArgs e)
+        {
+            if ((sessNameEntry.ShowDialog(this) == DialogResult.OK) && (sessNameEntry.txtSessName.Text.Trim() != ""))
+            {
+                sessName = sessNameEntry.txtSessName.Text.Trim();
+                updateSessionName = true;
+            }
+        }
+
+        private void btnSaveConfig_Click(object sender, EventArgs e)
+        {
+            using (SaveFileDialog dlg = new SaveFileDialog { Filter = "Settings (*.xml)|*.xml" })
+            {
+                if (dlg.ShowDialog() != DialogResult.OK)
+                    return;
+                saveConfig();
+                if (handleXML(STR_WRITE, dlg.FileName) != 0)
+                    MessageBox.Show("The settings could not be saved to " + dlg.FileName, "Settings");
+            }
+        }
+
+        private void btnLoadConfig_Click(object sender, EventArgs e)
+        {
+            using (OpenFileDialog dlg = new OpenFileDialog { Filter = "Settings (*.xml)|*.xml" })
+            {
+                if (dlg.ShowDialog() != DialogResult.OK)
+                    return;
+                loadcfgfilepath = dlg.FileName;
+                bloadConfig = true;
+                initConfig();
+            }
+        }
     }
 
 }
