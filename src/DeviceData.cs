@@ -280,6 +280,7 @@ namespace FlowmeterLogger
                     // separator whatever the machine's locale.
                     cur_flow[iPort] = float.Parse(flow, System.Globalization.CultureInfo.InvariantCulture);
                     cur_temp[iPort] = float.Parse(temp, System.Globalization.CultureInfo.InvariantCulture);
+                    mac_addr = mac;
                 }
             }
             catch (Exception e)
