@@ -935,16 +935,14 @@ namespace FlowmeterLogger
         private void gBSession_Paint(object sender, PaintEventArgs e)
         {
             GroupBox box = (GroupBox)sender;
-            SizeF caption = e.Graphics.MeasureString(box.Text, box.Font);
+            Size caption = TextRenderer.MeasureText(box.Text, box.Font);
 
             e.Graphics.Clear(box.BackColor);
-            using (Brush brush = new SolidBrush(Color.SteelBlue))
-            using (Pen pen = new Pen(brush))
+            using (Pen pen = new Pen(Color.SteelBlue))
             {
                 e.Graphics.DrawRectangle(pen, 0, caption.Height / 2, box.Width - 1, box.Height - caption.Height / 2 - 1);
-                e.Graphics.FillRectangle(new SolidBrush(box.BackColor), 6, 0, caption.Width, caption.Height);
-                e.Graphics.DrawString(box.Text, box.Font, brush, 6, 0);
             }
+            TextRenderer.DrawText(e.Graphics, box.Text, box.Font, new Point(6, 0), Color.SteelBlue, box.BackColor);
         }
 
         /// <summary>

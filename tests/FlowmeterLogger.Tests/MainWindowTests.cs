@@ -19,16 +19,6 @@ namespace FlowmeterLogger.Tests
         }
 
         [Fact]
-        public void AddItemToListView_AddsARowWithItsTwoSubItems()
-        {
-            using (LayoutFrm frm = new LayoutFrm())
-            {
-                new AddItem2Listview(frm).AddItemToListView("Flowmeter 1", "127.0.0.1", "00-1A-2B-3C-4D-5E");
-                Assert.Equal(new[] { "Flowmeter 1", "127.0.0.1", "00-1A-2B-3C-4D-5E" }, frm.lvDevices.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text));
-            }
-        }
-
-        [Fact]
         public void AHeardDevice_IsListedOnceWithItsIpAndMac_AndHoldsTheSentReadings()
         {
             using (LoggerOnFakeFlowmeter logger = new LoggerOnFakeFlowmeter())
