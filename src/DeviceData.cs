@@ -144,7 +144,7 @@ namespace FlowmeterLogger
                 if (hisArrsFull == true)
                 {
                     hisStartPtr = datPtr + 1;
-                    if (hisStartPtr > Stamp.Length) { hisStartPtr = 0; }
+                    if (hisStartPtr >= Stamp.Length) { hisStartPtr = 0; }
                     hisEndStamp = Stamp[datPtr].AddDays(3);
                 }
 
@@ -224,7 +224,10 @@ namespace FlowmeterLogger
             try
             {
                 socket = (Socket)ar.AsyncState;
-                socket.EndReceive(ar);
+                // A 0-byte receive means the device closed the connection: nothing more will
+                // arrive, so no receive is re-armed and the next history tick counts as offline.
+                if (socket.EndReceive(ar) == 0)
+                    return;
                 // Rbytes is zeroed after each receive, so the message text ends at the first NUL.
                 // The unused tail of the 1024-byte buffer is cut off here.
                 Rmessage = System.Text.Encoding.ASCII.GetString(Rbytes);
@@ -233,9 +236,9 @@ namespace FlowmeterLogger
                     Rmessage = Rmessage.Substring(0, Rmessage.IndexOf("\0"));
 
                 tcpParser(Rmessage);
-                socket.BeginReceive(Rbytes, 0, Rbytes.Length, SocketFlags.None, new AsyncCallback(OnRecieve), socket);
                 Rmessage = null;
                 Array.Clear(Rbytes, 0, Rbytes.Length);
+                socket.BeginReceive(Rbytes, 0, Rbytes.Length, SocketFlags.None, new AsyncCallback(OnRecieve), socket);
                 // isConnected is set only when the whole receive path ran without an exception.
                 isConnected = true;
             }

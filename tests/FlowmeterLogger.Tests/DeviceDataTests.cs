@@ -49,6 +49,17 @@ namespace FlowmeterLogger.Tests
         }
 
         [Fact]
+        public void ADeviceThatClosesTheConnection_CountsAsOffline()
+        {
+            using (LoggerOnFakeFlowmeter logger = new LoggerOnFakeFlowmeter())
+            {
+                logger.Send(0, "7.5", "30");
+                Reach.Get<System.Net.Sockets.Socket>(logger, "meter").Close();
+                Reach.WaitFor(() => logger.Device.offLineTime == 2);
+            }
+        }
+
+        [Fact]
         public void SendAlarmMsg_SendsTheAlarmStateToTheDevice()
         {
             using (LoggerOnFakeFlowmeter logger = new LoggerOnFakeFlowmeter())
