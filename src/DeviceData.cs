@@ -271,18 +271,18 @@ namespace FlowmeterLogger
                     temp = msg.Substring(msg.IndexOf("<TEMP>") + "<TEMP>".Length, ((msg.IndexOf("</TEMP>")) - (msg.IndexOf("<TEMP>") + "<TEMP>".Length)));
                     flow = msg.Substring(msg.IndexOf("<FLOW>") + "<FLOW>".Length, ((msg.IndexOf("</FLOW>")) - (msg.IndexOf("<FLOW>") + "<FLOW>".Length)));
 
-                    float theTemp = float.Parse(flow, System.Globalization.CultureInfo.InvariantCulture);
-                    float theFlow = float.Parse(temp, System.Globalization.CultureInfo.InvariantCulture);
+                    // Values are parsed with the invariant culture, so a dot is always the decimal
+                    // separator whatever the machine's locale.
+                    float theFlow = float.Parse(flow, System.Globalization.CultureInfo.InvariantCulture);
+                    float theTemp = float.Parse(temp, System.Globalization.CultureInfo.InvariantCulture);
 
 
                     // NUM selects the channel index 0 to 7. A value outside that range, or one
                     // that isn't a number, throws and is absorbed by the catch.
                     int iPort = Int32.Parse(portNum);
 
-                    // Values are parsed with the invariant culture, so a dot is always the decimal
-                    // separator whatever the machine's locale.
-                    cur_flow[iPort] = float.Parse(flow, System.Globalization.CultureInfo.InvariantCulture);
-                    cur_temp[iPort] = float.Parse(temp, System.Globalization.CultureInfo.InvariantCulture);
+                    cur_flow[iPort] = theFlow;
+                    cur_temp[iPort] = theTemp;
                     mac_addr = mac;
                 }
             }
