@@ -4,7 +4,6 @@ using System.Text;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Timers;
-using System.Reflection;
 
 
 namespace FlowmeterLogger
@@ -127,9 +126,7 @@ namespace FlowmeterLogger
 
                 // The timer is reached through the event source because no field holds it. Setting
                 // Interval here makes a changed collection_freq apply from the next tick.
-                Type timerType = source.GetType();
-                PropertyInfo intervalPropertyInfo = timerType.GetProperty("Interval");
-                intervalPropertyInfo.SetValue(source, collection_freq, null);
+                ((System.Timers.Timer)source).Interval = collection_freq;
 
                 // The history arrays form a ring. After slot 259199 is written, writing wraps to 0
                 // and the arrays count as full from then on.
