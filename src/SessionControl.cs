@@ -418,11 +418,9 @@ namespace FlowmeterLogger
         /// </summary>
         public void initConfig()
         {
-            int sts = 0;
-
             if (bloadConfig == true)
             {
-                if ((sts = handleXML(STR_READ, loadcfgfilepath)) == 0)
+                if (handleXML(STR_READ, loadcfgfilepath) == 0)
                 {
                     loadConfig();
                 }             
