@@ -475,7 +475,7 @@ namespace FlowmeterLogger
                     case 16:
                     case 20:
                     case 24:
-                    case IDX_FLOW3_HIGH_THRESH:
+                    case 28:
                         {
                             id = (i / 4);
                             // Each bit position is written only once per byte, so += here works
@@ -490,7 +490,7 @@ namespace FlowmeterLogger
                     case 17:
                     case 21:
                     case 25:
-                    case IDX_FLOW4_HIGH_THRESH:
+                    case 29:
                         {
                             id = ((i - 1) / 4);
                             temp4bit += (byte)(Convert.ToByte(checkedListBox1.GetItemChecked(i)) << id);
@@ -503,7 +503,7 @@ namespace FlowmeterLogger
                     case 18:
                     case 22:
                     case 26:
-                    case IDX_FLOW5_HIGH_THRESH:
+                    case 30:
                         {
                             id = ((i - 2) / 4);
                             flow3bit += (byte)(Convert.ToByte(checkedListBox1.GetItemChecked(i)) << id);
@@ -631,7 +631,7 @@ namespace FlowmeterLogger
                     case 16:
                     case 20:
                     case 24:
-                    case IDX_FLOW3_HIGH_THRESH:
+                    case 28:
                         {
                             //parse config, set flow4
                             id = Convert.ToByte(ConfigSettings[0].Content, 16);
@@ -648,7 +648,7 @@ namespace FlowmeterLogger
                     case 17:
                     case 21:
                     case 25:
-                    case IDX_FLOW4_HIGH_THRESH:
+                    case 29:
                         {
                             //parse config, set temp4
                             id = Convert.ToByte(ConfigSettings[1].Content, 16);
@@ -663,7 +663,7 @@ namespace FlowmeterLogger
                     case 18:
                     case 22:
                     case 26:
-                    case IDX_FLOW5_HIGH_THRESH:
+                    case 30:
                         {
                             //parse config, set flow3
                             id = Convert.ToByte(ConfigSettings[2].Content, 16);
