@@ -210,9 +210,8 @@ namespace FlowmeterLogger
                  socket.EndConnect(ar);
                 socket.BeginReceive(Rbytes, 0, Rbytes.Length, SocketFlags.None, new AsyncCallback(OnRecieve), socket);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string exepMsg = e.ToString();
             }
         }
 
@@ -239,9 +238,8 @@ namespace FlowmeterLogger
                 // isConnected is set only when the whole receive path ran without an exception.
                 isConnected = true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string exepMsg = e.ToString();
             }
         }
 
@@ -283,9 +281,8 @@ namespace FlowmeterLogger
                     mac_addr = mac;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string exepMsg = e.ToString();
             }
         }
 
@@ -297,9 +294,8 @@ namespace FlowmeterLogger
                 socket = (Socket)ar.AsyncState;
                 socket.EndSend(ar);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string exepMsg = e.ToString();
             }
         }
 
@@ -324,10 +320,8 @@ namespace FlowmeterLogger
                 // caller.
                 socket.BeginSend(Sbytes, 0, Sbytes.Length, SocketFlags.None, new AsyncCallback(OnSend), socket);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-
-                string exepMsg = e.ToString();
             }
         }
 
