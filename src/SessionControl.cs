@@ -449,13 +449,9 @@ namespace FlowmeterLogger
             int id = 0;
             byte flow4bit = 0;
             byte flow3bit = 0;
-            byte flow5bit = 0;
-            byte flow7bit = 0;
 
             byte temp4bit = 0;
             byte temp3bit = 0;
-            byte temp5bit = 0;
-            byte temp7bit = 0;
 
             byte alarmBits = 0;
             byte sensBits = 0;
